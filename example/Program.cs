@@ -1,0 +1,55 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xeam.VisualInstaller;
+using Xeam.VisualInstaller.Burn;
+using Xeam.VisualInstaller.SystemValidation;
+
+namespace as_bootstrapper.Ui.Example
+{
+    /// <summary>
+    /// Does the host's part: Burn from the command line, the framework's application and main
+    /// view model, then every system check that as_bootstrapper.Ui.dll exports.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            BurnEngine burn = new BurnEngine(args);
+            VisualInstallerApplication application = new VisualInstallerApplication();
+            burn.Host(application);
+            MainWindowViewModel model = new MainWindowViewModel(application);
+
+            foreach (ISystemValidationItem item in Compose().GetExportedValues<ISystemValidationItem>())
+            {
+                item.Model = model;
+                item.Initialize();
+                item.Execute();
+                Console.WriteLine("{0}: {1}", item.Text, item.State);
+                Console.WriteLine(item.Detail);
+                Console.WriteLine();
+            }
+        }
+
+        /// <summary>
+        /// Composes the exports of the types that load: without WPF the pages do not.
+        /// </summary>
+        public static CompositionContainer Compose()
+        {
+            string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            Assembly ui = Assembly.LoadFrom(Path.Combine(folder, "as_bootstrapper.Ui.dll"));
+            Type[] types;
+            try
+            {
+                types = ui.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
+            return new CompositionContainer(new TypeCatalog(types));
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stands in for the installer framework (Xeam.VisualInstaller): its maintenance welcome page model.
+using System.Windows.Input;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using Xeam.Base.MVVM;
+
+namespace Xeam.VisualInstaller.Pages
+{
+    public class MaintenanceWelcomePageViewModel : PageViewModelBase
+    {
+        public MaintenanceWelcomePageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
+        {
+        }
+
+        /// <summary>
+        /// Plans a repair of the installed bundle.
+        /// </summary>
+        public ICommand RepairCommand
+        {
+            get { return new RelayCommand(param => MainWindowViewModel.Bootstrapper.Engine.Plan(LaunchAction.Repair)); }
+        }
+
+        public override bool OnPassiveMode()
+        {
+            return true;
+        }
+
+        public override bool OnSilentMode()
+        {
+            return true;
+        }
+    }
+}
