@@ -38,8 +38,7 @@ namespace as_bootstrapper.Ui.Example
         /// </summary>
         public static CompositionContainer Compose()
         {
-            string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            Assembly ui = Assembly.LoadFrom(Path.Combine(folder, "as_bootstrapper.Ui.dll"));
+            Assembly ui = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "as_bootstrapper.Ui.dll"));
             Type[] types;
             try
             {
