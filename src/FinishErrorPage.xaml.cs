@@ -124,6 +124,7 @@ namespace as_bootstrapper.Ui
             TroubleShootUrl = new Uri("http://support.vendor.example/support/pkb_Home?q=Install&l=en_US&c=Development_Tools%3ASoftware%2CTopic%3Astudio");
             TroubleShootError = "Installer Errors...";
             InstallerErrors = PopulateInstallerErrorDetails();
+            SetTroubleShootBasedOnErrorContext();
         }
 
         /// <summary>
