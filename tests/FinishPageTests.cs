@@ -71,9 +71,12 @@ namespace as_bootstrapper.Ui.Tests
             new FinishCustomPageViewModel(bundle.Model);
 
             string request;
-            var accept = listener.AcceptTcpClientAsync();
-            Assert.True(accept.Wait(15000));
-            using (TcpClient client = accept.Result)
+            for (int i = 0; i < 150 && !listener.Pending(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(listener.Pending());
+            using (TcpClient client = listener.AcceptTcpClient())
             {
                 request = Receive(client);
             }
