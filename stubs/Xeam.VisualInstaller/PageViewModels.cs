@@ -3,7 +3,27 @@ using System.Windows;
 
 namespace Xeam.VisualInstaller
 {
-    public class InstallWelcomePageViewModel : PageViewModelBase
+    /// <summary>
+    /// The framework's own pages go on by themselves in silent and passive mode.
+    /// </summary>
+    public abstract class FrameworkPageViewModel : PageViewModelBase
+    {
+        protected FrameworkPageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
+        {
+        }
+
+        public override bool OnPassiveMode()
+        {
+            return true;
+        }
+
+        public override bool OnSilentMode()
+        {
+            return true;
+        }
+    }
+
+    public class InstallWelcomePageViewModel : FrameworkPageViewModel
     {
         public InstallWelcomePageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
@@ -14,70 +34,30 @@ namespace Xeam.VisualInstaller
             get { return GetValue(() => PathValidationErrorVisibility); }
             set { SetValue(() => PathValidationErrorVisibility, value); }
         }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
-        }
     }
 
-    public class LayoutWelcomePageViewModel : PageViewModelBase
+    public class LayoutWelcomePageViewModel : FrameworkPageViewModel
     {
         public LayoutWelcomePageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
         }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
-        }
     }
 
-    public class PathSelectionPageViewModel : PageViewModelBase
+    public class PathSelectionPageViewModel : FrameworkPageViewModel
     {
         public PathSelectionPageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
         }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
-        }
     }
 
-    public class ProgressPageViewModel : PageViewModelBase
+    public class ProgressPageViewModel : FrameworkPageViewModel
     {
         public ProgressPageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
         }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
-        }
     }
 
-    public class FinishPageViewModel : PageViewModelBase
+    public class FinishPageViewModel : FrameworkPageViewModel
     {
         public FinishPageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
@@ -88,22 +68,12 @@ namespace Xeam.VisualInstaller
             get { return GetValue(() => StartApplicationVisibility); }
             set { SetValue(() => StartApplicationVisibility, value); }
         }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
-        }
     }
 
     /// <summary>
     /// Shows the final result's error message.
     /// </summary>
-    public class FinishErrorPageViewModel : PageViewModelBase
+    public class FinishErrorPageViewModel : FrameworkPageViewModel
     {
         public FinishErrorPageViewModel() : base(null)
         {
@@ -118,16 +88,6 @@ namespace Xeam.VisualInstaller
         {
             get { return GetValue(() => ErrorMessage); }
             set { SetValue(() => ErrorMessage, value); }
-        }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
         }
     }
 }

@@ -5,7 +5,7 @@ using Xeam.Base.MVVM;
 
 namespace Xeam.VisualInstaller.Pages
 {
-    public class MaintenanceWelcomePageViewModel : PageViewModelBase
+    public class MaintenanceWelcomePageViewModel : FrameworkPageViewModel
     {
         public MaintenanceWelcomePageViewModel(MainWindowViewModel mainViewModel) : base(mainViewModel)
         {
@@ -17,16 +17,6 @@ namespace Xeam.VisualInstaller.Pages
         public ICommand RepairCommand
         {
             get { return new RelayCommand(param => MainWindowViewModel.Bootstrapper.Engine.Plan(LaunchAction.Repair)); }
-        }
-
-        public override bool OnPassiveMode()
-        {
-            return true;
-        }
-
-        public override bool OnSilentMode()
-        {
-            return true;
         }
     }
 }
