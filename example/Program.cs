@@ -17,10 +17,7 @@ namespace as_bootstrapper.Ui.Example
     {
         public static void Main(string[] args)
         {
-            BurnEngine burn = new BurnEngine(args);
-            VisualInstallerApplication application = new VisualInstallerApplication();
-            burn.Host(application);
-            MainWindowViewModel model = new MainWindowViewModel(application);
+            MainWindowViewModel model = Start(new BurnEngine(args));
 
             foreach (ISystemValidationItem item in Compose().GetExportedValues<ISystemValidationItem>())
             {
@@ -31,6 +28,16 @@ namespace as_bootstrapper.Ui.Example
                 Console.WriteLine(item.Detail);
                 Console.WriteLine();
             }
+        }
+
+        /// <summary>
+        /// Burn hands the framework's application its engine; the main view model is made over it.
+        /// </summary>
+        public static MainWindowViewModel Start(BurnEngine burn)
+        {
+            VisualInstallerApplication application = new VisualInstallerApplication();
+            burn.Host(application);
+            return new MainWindowViewModel(application);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using as_bootstrapper.Ui.Example;
 using Xeam.VisualInstaller;
 using Xeam.VisualInstaller.Burn;
 using Xunit;
@@ -15,9 +16,7 @@ namespace as_bootstrapper.Ui.Tests
         public Bundle(params string[] args)
         {
             Burn = new BurnEngine(args);
-            VisualInstallerApplication application = new VisualInstallerApplication();
-            Burn.Host(application);
-            Model = new MainWindowViewModel(application);
+            Model = Program.Start(Burn);
         }
 
         public BurnEngine Burn { get; private set; }
