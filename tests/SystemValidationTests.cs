@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using as_bootstrapper.Ui.Example;
 using Xeam.VisualInstaller.SystemValidation;
 using Xunit;
@@ -135,6 +137,28 @@ namespace as_bootstrapper.Ui.Tests
 
             Assert.Equal(ValidationState.Ok, check.State);
             Assert.Equal("All required Windows updates available", check.Detail);
+        }
+
+        [Fact]
+        public void FailedUpdateCheckCompletesOnceAndStopsItsProgress()
+        {
+            SystemValidationBase check = (SystemValidationBase)Program.Compose().GetExportedValues<ISystemValidationItem>()
+                .Single(i => i.ValidationItemNodeName == "WindowsUpdateValidation");
+            List<ValidationState> completions = new List<ValidationState>();
+            int progressEvents = 0;
+            check.Completed += completions.Add;
+            check.ProgressChanged += progress => Interlocked.Increment(ref progressEvents);
+            check.Model = new Bundle().Model;
+            check.Initialize();
+
+            check.Execute();
+            Thread.Sleep(1500);
+            int afterStop = progressEvents;
+            Thread.Sleep(1500);
+
+            Assert.Equal(ValidationState.Warning, Assert.Single(completions));
+            Assert.StartsWith("Unable to check whether Windows is up to date.", check.Detail);
+            Assert.Equal(afterStop, progressEvents);
         }
     }
 }

@@ -117,7 +117,7 @@ namespace as_bootstrapper.Ui.Teltarex
 			try
 			{
 				// Starts a background thread that keeps advancing progress until StopProgress runs
-				// after the try/catch.
+				// in the finally block.
 				SendProgress(2);
 				Model.Logger.Log("Checking whether Windows is upto date");
 
@@ -193,7 +193,10 @@ namespace as_bootstrapper.Ui.Teltarex
 				isWindowsUpdated = ValidationState.Warning;
 
 			}
-			StopProgress();
+			finally
+			{
+				StopProgress();
+			}
 			return isWindowsUpdated;
 		}
 
@@ -393,7 +396,7 @@ namespace as_bootstrapper.Ui.Teltarex
 			{
 				Model.Logger.Log(string.Format("Unable to check whether Windows is up to date due to exception {0}. Please take appropriate action from Control Panel -> Windows Update", e.Message));
 				Detail = "Unable to check whether Windows is up to date. Please take appropriate action from Control Panel -> Windows Update";
-				RaiseCompleted(ValidationState.Warning);
+				state = ValidationState.Warning;
 			}
 
 			// A failure while raising completion is only logged, and Detail is reset to a generic
