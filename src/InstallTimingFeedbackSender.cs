@@ -47,12 +47,14 @@ namespace as_bootstrapper.Ui {
         private string GetMachineId() {
             string machineId = string.Empty;
             try {
-                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography\\");
-                machineId = (string)rk.GetValue("MachineGuid");
-                if (machineId == null) {
-                    Microsoft.Win32.RegistryKey localKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-                    rk = localKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography\\");
+                using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography\\")) {
                     machineId = (string)rk.GetValue("MachineGuid");
+                }
+                if (machineId == null) {
+                    using (Microsoft.Win32.RegistryKey localKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64))
+                    using (Microsoft.Win32.RegistryKey rk = localKey.OpenSubKey("SOFTWARE\\Microsoft\\Cryptography\\")) {
+                        machineId = (string)rk.GetValue("MachineGuid");
+                    }
                 }
             } catch (Exception) {
             }

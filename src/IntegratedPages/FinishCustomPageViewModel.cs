@@ -59,9 +59,11 @@ namespace as_bootstrapper.Ui.IntegratedPages
                 foreach (string location in regLocations)
                 {
                     // Any key found at either location counts as installed.
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(location);
-                    if (key != null)
-                        return true;
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(location))
+                    {
+                        if (key != null)
+                            return true;
+                    }
                 }
             }
             catch (Exception)

@@ -10,7 +10,7 @@ namespace as_bootstrapper.Ui.Teltarex
 
         /// <summary>
         /// Returns the process that started this one, or null when the snapshot fails or no entry
-        /// matches. The snapshot is never closed here, so each call leaves one open handle.
+        /// matches. The snapshot is closed before the parent is looked up.
         /// </summary>
         public static Process ParentProcess(this Process process)
         {
@@ -38,6 +38,7 @@ namespace as_bootstrapper.Ui.Teltarex
                     }
                     while (parentProcessId == 0 && Process32Next(snapshot, ref procInfo));
                 }
+                CloseHandle(snapshot);
 
                 if (parentProcessId > 0)
                 {
@@ -58,6 +59,9 @@ namespace as_bootstrapper.Ui.Teltarex
 
         [DllImport("kernel32.dll")]
         static extern bool Process32Next(IntPtr hSnapshot, ref PROCESSENTRY32 lppe);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        static extern bool CloseHandle(IntPtr hObject);
 
         /// <summary>
         /// The field order and types must match the native entry layout. szExeFile is a fixed

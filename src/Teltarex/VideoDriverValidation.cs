@@ -120,7 +120,9 @@ namespace as_bootstrapper.Ui.Teltarex
                 return controllers;
             }
             
-            foreach (ManagementBaseObject o in searcher.Get())
+            using (searcher)
+            using (ManagementObjectCollection results = searcher.Get())
+            foreach (ManagementBaseObject o in results)
             {
                 Engine.Log(LogLevel.Standard, String.Format("[{1}] Found {0} in Win32_VideoController", o, ValidationItemNodeName));
 

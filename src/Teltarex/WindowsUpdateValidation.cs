@@ -231,10 +231,10 @@ namespace as_bootstrapper.Ui.Teltarex
 
 
 
-			ManagementClass mc = new ManagementClass("Win32_QuickFixEngineering");
-			ManagementObjectCollection moc = mc.GetInstances();
 			// With no hotfix rows the installed list stays empty, so every expected KB is reported
 			// missing.
+			using (ManagementClass mc = new ManagementClass("Win32_QuickFixEngineering"))
+			using (ManagementObjectCollection moc = mc.GetInstances())
 			if (moc.Count != 0)
 			{
 				foreach (ManagementObject quickFix in moc)
@@ -259,6 +259,7 @@ namespace as_bootstrapper.Ui.Teltarex
 							InstalledWindowsUpdates.Add(new WindowsUpdate(windowsUpdateWithAlias.WindowsUpdateID, windowsUpdateWithAlias.WindowsUpdateUrl));
 						}
 					}
+					quickFix.Dispose();
 
 				}
 			}

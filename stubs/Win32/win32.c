@@ -1,6 +1,6 @@
 /* Stands in for the Windows functions that as_bootstrapper.Ui and WiX's Command call through
  * P/Invoke (shell32 CommandLineToArgvW; kernel32 LocalFree, CreateToolhelp32Snapshot,
- * Process32First, Process32Next). Built into libshell32.so and libkernel32.so, where Mono finds
+ * Process32First, Process32Next, CloseHandle). Built into libshell32.so and libkernel32.so, where Mono finds
  * "shell32.dll" and "kernel32.dll". */
 #include <ctype.h>
 #include <dirent.h>
@@ -168,4 +168,15 @@ int Process32First(void *hSnapshot, PROCESSENTRY32 *lppe)
 int Process32Next(void *hSnapshot, PROCESSENTRY32 *lppe)
 {
     return fill(hSnapshot, lppe);
+}
+
+/* Only snapshots are handed out here, so every handle is one. */
+int CloseHandle(void *hObject)
+{
+    snapshot *s = hObject;
+    if (!s)
+        return 0;
+    free(s->processes);
+    free(s);
+    return 1;
 }

@@ -1,7 +1,9 @@
 // Stands in for WMI (System.Management): the entry points that the checks use.
+using System.ComponentModel;
+
 namespace System.Management
 {
-    public class ManagementClass
+    public class ManagementClass : Component
     {
         private readonly string _className;
 
@@ -19,7 +21,7 @@ namespace System.Management
     /// <summary>
     /// Answers "SELECT ... FROM Class" with every instance of the class.
     /// </summary>
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : Component
     {
         private readonly string _className;
 

@@ -1,5 +1,6 @@
 // Stands in for WMI (System.Management): one instance of a WMI class and its properties.
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace System.Management
 {
@@ -7,7 +8,7 @@ namespace System.Management
     /// Property values are kept as strings; a property that the instance does not list reads
     /// null.
     /// </summary>
-    public class ManagementBaseObject
+    public class ManagementBaseObject : Component
     {
         private readonly string _className;
         private readonly Dictionary<string, string> _properties;

@@ -10,7 +10,7 @@ namespace System.Management
     /// instances separated by blank lines, one Name=Value a line. No folder or no file means no
     /// instances.
     /// </summary>
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> _objects = new List<ManagementObject>();
 
@@ -51,6 +51,11 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return _objects.GetEnumerator();
+        }
+
+        public void Dispose()
+        {
+            _objects.Clear();
         }
     }
 }
