@@ -37,12 +37,18 @@ namespace as_bootstrapper.Ui.Tests
             File.WriteAllText(Path.Combine(_wmi, className + ".txt"), string.Join("\n\n", instances));
         }
 
-        private static ISystemValidationItem Run(string nodeName, params string[] burnArgs)
+        private static ISystemValidationItem Prepare(string nodeName, params string[] burnArgs)
         {
             ISystemValidationItem item = Program.Compose().GetExportedValues<ISystemValidationItem>()
                 .Single(i => i.ValidationItemNodeName == nodeName);
             item.Model = new Bundle(burnArgs).Model;
             item.Initialize();
+            return item;
+        }
+
+        private static ISystemValidationItem Run(string nodeName, params string[] burnArgs)
+        {
+            ISystemValidationItem item = Prepare(nodeName, burnArgs);
             item.Execute();
             return item;
         }
@@ -142,14 +148,11 @@ namespace as_bootstrapper.Ui.Tests
         [Fact]
         public void FailedUpdateCheckCompletesOnceAndStopsItsProgress()
         {
-            SystemValidationBase check = (SystemValidationBase)Program.Compose().GetExportedValues<ISystemValidationItem>()
-                .Single(i => i.ValidationItemNodeName == "WindowsUpdateValidation");
+            SystemValidationBase check = (SystemValidationBase)Prepare("WindowsUpdateValidation");
             List<ValidationState> completions = new List<ValidationState>();
             int progressEvents = 0;
             check.Completed += completions.Add;
             check.ProgressChanged += progress => Interlocked.Increment(ref progressEvents);
-            check.Model = new Bundle().Model;
-            check.Initialize();
 
             check.Execute();
             Thread.Sleep(1500);
