@@ -55,7 +55,7 @@ namespace as_bootstrapper.Ui.Teltarex
 		{
 			if (obj == null) return false;
 			WindowsUpdate p = obj as WindowsUpdate;
-			if ((Object)p == null) return false;
+			if (p == null) return false;
 
 			return (Equals(p));
 		}
@@ -86,7 +86,7 @@ namespace as_bootstrapper.Ui.Teltarex
 	[Export(typeof(ISystemValidationItem))]
 	internal class WindowsUpdateValidation : SystemValidationBase
 	{
-		#region String Fields
+		#region Fields
 		private Thread _progressThread;
 		private Boolean _progressThreadAbort;
 		private Int32 _progressIncrement;
@@ -113,7 +113,7 @@ namespace as_bootstrapper.Ui.Teltarex
 		/// </summary>
 		private ValidationState CheckWindowsUpdate()
 		{
-			ValidationState isWindowsUpdated = ValidationState.Uninitialized;
+			ValidationState windowsUpdateState = ValidationState.Uninitialized;
 			try
 			{
 				// Starts a background thread that keeps advancing progress until StopProgress runs
@@ -158,8 +158,8 @@ namespace as_bootstrapper.Ui.Teltarex
 							|| !String.IsNullOrEmpty(Environment.GetEnvironmentVariable("AS_BOOTSTRAPPER_ERROR_AS_WARNING"));
 						// Example: 0 essential and 1 optional missing gives Warning. 1 essential
 						// missing gives Error.
-						ValidationState isEssentialWindowsUpdates = (missingEssentialWindowsUpdates.Count > 0) ? ValidationState.Error : ValidationState.Warning;
-						isWindowsUpdated = errorAsWarning ? ValidationState.Warning : isEssentialWindowsUpdates;
+						ValidationState missingUpdatesState = (missingEssentialWindowsUpdates.Count > 0) ? ValidationState.Error : ValidationState.Warning;
+						windowsUpdateState = errorAsWarning ? ValidationState.Warning : missingUpdatesState;
 					}
 					// This is the exact complement of the branch above, so exactly one of the two
 					// sets the state.
@@ -167,14 +167,14 @@ namespace as_bootstrapper.Ui.Teltarex
 					{
 						Model.Logger.Log(String.Format("Essential Windows Updates available:\n{0}\n\nOptional Windows Updates available:\n{1}", String.Join("\n", this.EssentialWindowsUpdates.ConvertAll<string>(WindowsUpdateToString)), string.Join("\n", this.OptionalWindowsUpdates.ConvertAll<string>(WindowsUpdateToString))));
 						Detail = String.Format("Essential Windows Updates available:\n{0}\n\nOptional Windows Updates available:\n{1}", string.Join("\n", this.EssentialWindowsUpdates.ConvertAll<string>(WindowsUpdateToString)), String.Join("\n", this.OptionalWindowsUpdates.ConvertAll<string>(WindowsUpdateToString)));
-						isWindowsUpdated = ValidationState.Ok;
+						windowsUpdateState = ValidationState.Ok;
 					}
 				}
 				else
 				{
 					Model.Logger.Log("All required Windows updates available");
 					Detail = "All required Windows updates available";
-					isWindowsUpdated = ValidationState.Ok;
+					windowsUpdateState = ValidationState.Ok;
 				}
 
 
@@ -190,14 +190,14 @@ namespace as_bootstrapper.Ui.Teltarex
 				Detail = string.Format("Unable to check whether Windows is up to date.\nPlease ensure the following Windows Updates are installed from Control Panel -> Windows Update:\n\nEssential Windows Updates:\n{0}\n\nOptional Windows Updates:\n{1}\n\n \t \t \t (or) \n\nConsider updating Windows from Control Panel -> Windows Update.",
 					string.Join("\n", this.EssentialWindowsUpdates.ConvertAll<string>(WindowsUpdateToString)),
 					String.Join("\n", this.OptionalWindowsUpdates.ConvertAll<string>(WindowsUpdateToString)));
-				isWindowsUpdated = ValidationState.Warning;
+				windowsUpdateState = ValidationState.Warning;
 
 			}
 			finally
 			{
 				StopProgress();
 			}
-			return isWindowsUpdated;
+			return windowsUpdateState;
 		}
 
 		/// <summary>
@@ -215,8 +215,7 @@ namespace as_bootstrapper.Ui.Teltarex
 
 				foreach (WindowsUpdate windowsUpdateAliasKB in windowsUpdate.AliasKBs)
 				{
-					WindowsUpdate windowsUpdateAliasKBLambda = windowsUpdateAliasKB;
-					if (!windowsUpdatesWithAliases.Contains(windowsUpdateAliasKBLambda)) windowsUpdatesWithAliases.Add(windowsUpdateAliasKBLambda);
+					if (!windowsUpdatesWithAliases.Contains(windowsUpdateAliasKB)) windowsUpdatesWithAliases.Add(windowsUpdateAliasKB);
 				}
 			}
 			foreach (WindowsUpdate windowsUpdate in OptionalWindowsUpdates)
@@ -224,8 +223,7 @@ namespace as_bootstrapper.Ui.Teltarex
 				if (!windowsUpdatesWithAliases.Contains(windowsUpdate)) windowsUpdatesWithAliases.Add(windowsUpdate);
 				foreach (WindowsUpdate windowsUpdateAliasKB in windowsUpdate.AliasKBs)
 				{
-					WindowsUpdate windowsUpdateAliasKBLambda = windowsUpdateAliasKB;
-					if (!windowsUpdatesWithAliases.Contains(windowsUpdateAliasKBLambda)) windowsUpdatesWithAliases.Add(windowsUpdateAliasKBLambda);
+					if (!windowsUpdatesWithAliases.Contains(windowsUpdateAliasKB)) windowsUpdatesWithAliases.Add(windowsUpdateAliasKB);
 				}
 			}
 
@@ -383,7 +381,7 @@ namespace as_bootstrapper.Ui.Teltarex
 
 		#endregion
 	
-		#region AbstractSystemValidationBase Members
+		#region SystemValidationBase Members
 
 		public override void Execute()
 		{
