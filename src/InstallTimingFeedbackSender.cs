@@ -81,7 +81,7 @@ namespace as_bootstrapper.Ui {
                 try {
                     client.Headers["User-Agent"] = string.Format("TeltarexStudio/{0}", this.BundleVersion);
                     // The response body is ignored. Any exception only sets Success to false.
-                    string res = client.DownloadString(url);
+                    client.DownloadString(url);
                     Success = true;
                 } catch (Exception) {
                     Success = false;
@@ -92,8 +92,8 @@ namespace as_bootstrapper.Ui {
         /// <summary>
         /// Maps each result to a fixed name. Unlisted values become "Unknown".
         /// </summary>
-        private string MakeString(StatusResult restart) {
-            switch (restart.Result) {
+        private string MakeString(StatusResult result) {
+            switch (result.Result) {
                 case InstallationResult.Success:
                     return "Success";
                 case InstallationResult.SuccessRestartRequired:
