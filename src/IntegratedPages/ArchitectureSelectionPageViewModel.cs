@@ -159,11 +159,11 @@ namespace as_bootstrapper.Ui.IntegratedPages
 			{
 				// The note applies only in the maintenance sequence, where unchecking removes an
 				// installed component. In any other sequence the text is empty.
-				return IsMaintanenceSequence() ? "Unchecking a component will uninstall it." : string.Empty;
+				return IsMaintenanceSequence() ? "Unchecking a component will uninstall it." : string.Empty;
 			}
 		}
 
-		private bool IsMaintanenceSequence()
+		private bool IsMaintenanceSequence()
 		{
 			// This is an exact type match, so a subclass of the maintenance sequence does not
 			// count. A null state machine reads as not maintenance.

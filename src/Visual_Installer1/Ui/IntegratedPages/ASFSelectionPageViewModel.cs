@@ -139,7 +139,7 @@ namespace Visual_Installer1.Ui.IntegratedPages
             get 
             {
                 // Any stored value other than "1" reads as not selected.
-                return ReadVariableFromBundle(IS_ASF_SELECTED_STR).Equals("1") ? true : false; ;
+                return ReadVariableFromBundle(IS_ASF_SELECTED_STR).Equals("1");
             }
             set 
             {
@@ -161,10 +161,9 @@ namespace Visual_Installer1.Ui.IntegratedPages
         {
             get
             {
-                if(IsMaintanenceSequence())
+                if(IsMaintenanceSequence())
                 {
-                    MaintenanceWelcomePageViewModel repairIns = new MaintenanceWelcomePageViewModel(MainWindowViewModel);
-                    return repairIns.RepairCommand;
+                    return new MaintenanceWelcomePageViewModel(MainWindowViewModel).RepairCommand;
                 }
                 else
                 {
@@ -177,7 +176,7 @@ namespace Visual_Installer1.Ui.IntegratedPages
         {
             get
             {
-                if (IsMaintanenceSequence())
+                if (IsMaintenanceSequence())
                     return LocalizationReader.GetString("Button_Repair");
                 else
                     return NextButtonText;
@@ -189,7 +188,7 @@ namespace Visual_Installer1.Ui.IntegratedPages
         {
             get
             {
-               return IsMaintanenceSequence() ? "Unchecking a component will uninstall it." : string.Empty;
+               return IsMaintenanceSequence() ? "Unchecking a component will uninstall it." : string.Empty;
             }
         }
         #endregion
@@ -215,7 +214,7 @@ namespace Visual_Installer1.Ui.IntegratedPages
         /// This is an exact type comparison, so a subclass of PageStateMachineMaintenanceUiSequence
         /// does not count as maintenance.
         /// </summary>
-        private bool IsMaintanenceSequence()
+        private bool IsMaintenanceSequence()
         {
             return MainWindowViewModel.PageStateMachine != null
                    && MainWindowViewModel.PageStateMachine.GetType() == typeof (PageStateMachineMaintenanceUiSequence);
