@@ -70,7 +70,7 @@ namespace as_bootstrapper.Ui.IntegratedPages
         }
         #endregion
 
-        #region String Fields
+        #region Fields
         private ArchitectureSelectionPageViewModel _model;
         #endregion
     }

@@ -86,7 +86,7 @@ namespace Visual_Installer1.Ui.IntegratedPages
 
         #endregion
 
-        #region String Fields
+        #region Fields
         private ASFSelectionPageViewModel _model;
         #endregion
     }
