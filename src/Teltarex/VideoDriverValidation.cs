@@ -147,14 +147,14 @@ namespace as_bootstrapper.Ui.Teltarex
         /// </summary>
         private static IList<VideoController> GetControllersByVendor(string vendor, IList<VideoController> controllers)
         {
-            List<VideoController> intelControllers = new List<VideoController>();
+            List<VideoController> vendorControllers = new List<VideoController>();
             foreach (var controller in controllers)
             {
                 if (controller.Manufacturer.ToLowerInvariant().Contains(vendor.ToLowerInvariant()))
-                    intelControllers.Add(controller);
+                    vendorControllers.Add(controller);
             }
 
-            return intelControllers;
+            return vendorControllers;
         }
 
         /// <summary>
