@@ -13,7 +13,6 @@ namespace as_bootstrapper.Ui.IntegratedPages
     /// </summary>
     class FinishCustomPageViewModel : FinishPageViewModel
     {
-        private MainWindowViewModel mainWindowViewModel;
         InstallTimingFeedbackSender timingSender;
 
         public FinishCustomPageViewModel(MainWindowViewModel mainViewModel)
